@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace SpaceTraveller
+{
+    public partial class App : Application
+    {
+    }
+}
