@@ -1048,6 +1048,7 @@ namespace SpaceTraveller
                 catch (Exception ex)
                 {
                     szActionDescription += "Error reading \"" + filename + "\":\n" + ex.Message + "\n";
+                    reader.Close();
                     // A file that cannot be read leaves the game in a partly loaded state, so the
                     // game is ended instead of being continued.
                     this.adventure_over();
