@@ -526,7 +526,7 @@ namespace SpaceTraveller
 
         private void verb_take(NounType noun)
         {
-            if ((int)noun == (int)NounType.none)
+            if (noun == NounType.none)
             {
                 verb_what();
                 return;
@@ -534,7 +534,7 @@ namespace SpaceTraveller
 
             // Nouns 1 to 5 (the transport, the buttons and the planet names) are fixtures and
             // cannot be taken, and neither can the door, the grave or the hole.
-            if ((int)noun <= 5 || noun == NounType.DOOR || noun == NounType.GRAV || noun == NounType.HOLE)
+            if (noun <= NounType.EART || noun == NounType.DOOR || noun == NounType.GRAV || noun == NounType.HOLE)
             {
                 szActionDescription = szActionDescription + "It's beyond your power to do that.\n";
                 return;
@@ -601,7 +601,7 @@ namespace SpaceTraveller
 
         private void verb_drop(NounType noun)
         {
-            if ((int)noun == (int)NounType.none)
+            if (noun == NounType.none)
             {
                 verb_what();
                 return;
@@ -642,7 +642,7 @@ namespace SpaceTraveller
 
         private void verb_open(NounType noun)
         {
-            if ((int)noun == (int)NounType.none)
+            if (noun == NounType.none)
             {
                 verb_what();
                 return;
@@ -770,7 +770,7 @@ namespace SpaceTraveller
 
         private void verb_wear(NounType noun)
         {
-            if ((int)noun == (int)NounType.none)
+            if (noun == NounType.none)
             {
                 verb_what();
                 return;
@@ -812,7 +812,7 @@ namespace SpaceTraveller
 
         private void verb_press(NounType noun)
         {
-            if ((int)noun == (int)NounType.none)
+            if (noun == NounType.none)
             {
                 verb_what();
                 return;
@@ -820,7 +820,7 @@ namespace SpaceTraveller
 
             // Only the BUTT, Q, X and EART nouns (2 to 5) can be pressed; this relies on their
             // order in NounType.
-            if ((int)noun < (int)NounType.BUTT || (int)noun > (int)NounType.EART)
+            if (noun < NounType.BUTT || noun > NounType.EART)
             {
                 szActionDescription = szActionDescription + "You can't " + verb_str + " a " + noun_str + "!\n";
                 return;
@@ -916,7 +916,7 @@ namespace SpaceTraveller
 
         private void verb_shake(NounType noun)
 	    {
-            if ((int)noun == (int)NounType.none)
+            if (noun == NounType.none)
             {
                 verb_what();
             }
