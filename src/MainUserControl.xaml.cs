@@ -236,14 +236,14 @@ namespace SpaceTraveller
         {
             Point ptTextBoxInMyCoordinates = textBox1.TranslatePoint(new Point(0, 0), this);
             FormattedText t = new FormattedText(szActionDescription, System.Globalization.CultureInfo.CurrentCulture, FlowDirection.LeftToRight,
-                new Typeface("Verdana"), Double.Parse("12"), Brushes.Black);
+                new Typeface("Verdana"), 12, Brushes.Black);
             // The log is drawn upward from just above the text box, so the newest lines stay next
             // to the input. Older lines can run under the room panel, which is painted over them
             // afterwards.
             dc.DrawText(t, new Point(5, ptTextBoxInMyCoordinates.Y - t.Height - 5));
 
             t = new FormattedText(szRoomDescription, System.Globalization.CultureInfo.CurrentCulture, FlowDirection.LeftToRight,
-                new Typeface("Verdana"), Double.Parse("12"), Brushes.Black);
+                new Typeface("Verdana"), 12, Brushes.Black);
             // The room panel is drawn after the log and covers the top of it. The fixed width of
             // 2000 covers the full window width.
             dc.DrawRectangle(Brushes.White, null, new Rect(0, 0, 2000, t.Height + 12));
@@ -255,7 +255,7 @@ namespace SpaceTraveller
             if (this.textBox1.Visibility == Visibility.Visible)
             {
                 t = new FormattedText("  ------> What now? ", System.Globalization.CultureInfo.CurrentCulture, FlowDirection.LeftToRight,
-                    new Typeface("Verdana"), Double.Parse("12"), Brushes.Black);
+                    new Typeface("Verdana"), 12, Brushes.Black);
                 dc.DrawText(t, new Point(5, ptTextBoxInMyCoordinates.Y + 4));
             }
 
