@@ -359,9 +359,7 @@ namespace SpaceTraveller
                 // walk the enum and index the array with it. A match leaves noun set to that
                 // value.
                 for ( noun = NounType.none + 1; noun < NounType.last && nounbuf != noun_string[(int)noun]; noun++) { }
-                if (noun < NounType.last)
-                    noun = noun;
-                else
+                if (noun == NounType.last)
                 {
                     szActionDescription = szActionDescription + "I don't know what \"" + noun_str + "\" is.\n";
                     return false;
