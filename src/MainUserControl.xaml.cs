@@ -265,10 +265,9 @@ namespace SpaceTraveller
         {
             if (e.Key == System.Windows.Input.Key.Enter)
             {
-                string s = textBox1.Text;
                 int verb;
                 NounType noun;
-                if (input_command(s, out verb, out noun))
+                if (input_command(textBox1.Text, out verb, out noun))
                 {
                     do_command(verb, noun);
                 }
