@@ -186,7 +186,7 @@ namespace SpaceTraveller
 
             szRoomDescription = p[cp].name + ".";
             bool bVisibleItemsFound = false;
-            int nNextLineExtentRemaining = 0;
+            int nLineExtent = 0;
             // Index 0 is an empty placeholder object and is skipped.
             for (int k = 1; k < ob.Length; k++)
             {
@@ -199,13 +199,13 @@ namespace SpaceTraveller
                     }
                     // The item list wraps before a name that would push the current line past 77
                     // characters. Each item takes its name length plus 3 for the ".  " after it.
-                    if (ob[k].name.Length + nNextLineExtentRemaining > 77)
+                    if (ob[k].name.Length + nLineExtent > 77)
                     {
                         szRoomDescription = szRoomDescription + "\n";
-                        nNextLineExtentRemaining = 0;
+                        nLineExtent = 0;
                     }
                     szRoomDescription = szRoomDescription + ob[k].name + ".  ";
-                    nNextLineExtentRemaining += ob[k].name.Length + 3;
+                    nLineExtent += ob[k].name.Length + 3;
                 }
             }
 
@@ -573,18 +573,18 @@ namespace SpaceTraveller
         {
             szActionDescription = szActionDescription + "You are currently holding the following:\n";
             bool bItemsFound = false;
-            int nNextLineExtentRemaining = 0;
+            int nLineExtent = 0;
             for (int k = 0; k < ob.Length; k++)
                 if (ob[k].room == 18)
                 {
                     bItemsFound = true;                    
-                    if (ob[k].name.Length + nNextLineExtentRemaining > 77)
+                    if (ob[k].name.Length + nLineExtent > 77)
                     {
                         szActionDescription = szActionDescription + "\n";
-                        nNextLineExtentRemaining = 0;
+                        nLineExtent = 0;
                     }
                     szActionDescription = szActionDescription + ob[k].name + ".  ";
-                    nNextLineExtentRemaining += ob[k].name.Length + 3;
+                    nLineExtent += ob[k].name.Length + 3;
                 }
             if (!bItemsFound)
                 szActionDescription = szActionDescription + "Nothing at all";
